@@ -7,9 +7,13 @@ namespace Test
     {
         static void Main(string[] args)
         {
-            // Only the removal runs on start; Insert and Select are reached only by changing this
-            // call.
-            Delete();
+            // The first argument picks the job: insert, select, or none for the removal.
+            if (args.Length > 0 && args[0] == "insert")
+                Insert();
+            else if (args.Length > 0 && args[0] == "select")
+                Select();
+            else
+                Delete();
         }
         public static void Insert()
         {
