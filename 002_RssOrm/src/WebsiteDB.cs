@@ -13,7 +13,7 @@ namespace RssOrm
     /// </summary>
     public class WebsiteDB
     {
-        string connectionString = "Data Source=dbserver.example\\SQLEXPRESS;" +
+        string connectionString = Environment.GetEnvironmentVariable("RSSDB_CONNECTION") ?? "Data Source=dbserver.example\\SQLEXPRESS;" +
                                     "Initial Catalog=RssDB;" +
                                     "Integrated Security=True";
 
