@@ -39,6 +39,7 @@ namespace Tests
 
             Assert.Null(new WebsiteDB().SelectByID("6"));
             Assert.Equal(5, new WebsiteDB().SelectAll().Count);
+            Run("");
         }
     }
 }

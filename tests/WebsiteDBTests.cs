@@ -80,6 +80,7 @@ namespace Tests
             {
                 WebsiteDB unreachable = new WebsiteDB();
                 Assert.Null(unreachable.SelectAll());
+                Assert.Null(unreachable.SelectByID("6"));
                 Assert.Equal(0, unreachable.Insert(new Website()));
             }
             finally

@@ -55,9 +55,10 @@ namespace Test
         {
             WebsiteDB db = new WebsiteDB();
             // The identifier is passed as the string "6", and the record it returns is what gets
-            // removed.
+            // removed; without such a record nothing is removed.
             Website website = db.SelectByID("6");
-            db.Delete(website);
+            if (website != null)
+                db.Delete(website);
         }
     }
 }

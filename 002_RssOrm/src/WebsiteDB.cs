@@ -61,8 +61,8 @@ namespace RssOrm
             command.Parameters.AddWithValue("@WebsiteID", (object)id ?? DBNull.Value);
             Websites websites = Select();
 
-            // Zero matches, or more than one match, both give null.
-            if (websites.Count() == 1)
+            // Zero matches, more than one match, or a failed query all give null.
+            if (websites != null && websites.Count() == 1)
                 return websites[0];
 
             return null;
