@@ -1,11 +1,11 @@
 # A stand-in for SQL Server: speaks enough TDS on 127.0.0.1 for System.Data.SqlClient and hands
-# every statement to SQLite, in a database file made from 002_RssOrm/RssDB.sql when it is new.
+# every statement to SQLite, in a database file made from RssOrm/RssDB.sql when it is new.
 # Usage: python3 stubs/sqlserver.py [port [file]]   (default 1433 RssDB.sqlite)
 import os, socketserver, sqlite3, struct, sys
 
 PORT = int(sys.argv[1]) if len(sys.argv) > 1 else 1433
 FILE = sys.argv[2] if len(sys.argv) > 2 else 'RssDB.sqlite'
-SCHEMA = os.path.join(os.path.dirname(os.path.abspath(__file__)), '..', '002_RssOrm', 'RssDB.sql')
+SCHEMA = os.path.join(os.path.dirname(os.path.abspath(__file__)), '..', 'RssOrm', 'RssDB.sql')
 COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])
 
 
