@@ -37,9 +37,7 @@ namespace RssOrm
         public Websites SelectAll()
         {
             command.CommandText = "SELECT * FROM Website";
-            Websites websites = Select();
-            
-            return websites;
+            return Select();
         }
 
         public Websites SelectByName(string name)
@@ -49,9 +47,7 @@ namespace RssOrm
             // A null name is sent as DBNull, and `= NULL` matches no rows, so the result is then
             // an empty list.
             command.Parameters.AddWithValue("@Name", (object)name ?? DBNull.Value);
-            Websites websites = Select();
-
-            return websites;
+            return Select();
         }
 
         public Website SelectByID(string id)
